@@ -1,0 +1,23 @@
+using ALVOTO.ZENMERA.TetraConnector.Radio;
+using ALVOTO.ZENMERA.TetraConnector.TetraControl;
+
+var builder = WebApplication.CreateBuilder(args);
+builder.Services.AddSingleton<ILogger>(services => services.GetRequiredService<ILoggerFactory>().CreateLogger("TetraControl"));
+builder.Services.AddSingleton<TetraControlServer>();
+builder.Services.AddControllers();
+
+var app = builder.Build();
+// The actions read the body themselves, after MVC's form value providers have read it once.
+app.Use((context, next) =>
+{
+	context.Request.EnableBuffering();
+	return next();
+});
+app.MapControllers();
+
+var server = app.Services.GetRequiredService<TetraControlServer>();
+var radios = new TetraRadios(app.Services.GetRequiredService<ILogger<TetraRadios>>());
+server.SendMessageRequested += (_, message) => radios.SendMessage(message);
+server.ChangeGroupRequested += (_, request) => radios.ChangeGroup(request);
+
+app.Run();
