@@ -13,10 +13,12 @@ app.Use((context, next) =>
 	context.Request.EnableBuffering();
 	return next();
 });
+app.UseWebSockets();
 app.MapControllers();
 
 var server = app.Services.GetRequiredService<TetraControlServer>();
-var radios = new TetraRadios(app.Services.GetRequiredService<ILogger<TetraRadios>>());
+app.Map("/live.json", server.AcceptAsync);
+var radios = new TetraRadios(app.Services.GetRequiredService<ILogger<TetraRadios>>(), server);
 server.SendMessageRequested += (_, message) => radios.SendMessage(message);
 server.ChangeGroupRequested += (_, request) => radios.ChangeGroup(request);
 
