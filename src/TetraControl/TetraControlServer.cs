@@ -45,7 +45,7 @@ public class TetraControlServer
 
 		foreach (var (socket, sending) in _clients)
 		{
-			SendAsync(socket, sending, data).Forget(_logger);
+			OneAtATimeAsync(sending, () => socket.SendAsync(data, WebSocketMessageType.Text, true, CancellationToken.None)).Forget(_logger);
 		}
 	}
 
@@ -76,15 +76,7 @@ public class TetraControlServer
 				if (result.MessageType == WebSocketMessageType.Close)
 				{
 					_clients.TryRemove(socket, out _);
-					await sending.WaitAsync();
-					try
-					{
-						await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, null, context.RequestAborted);
-					}
-					finally
-					{
-						sending.Release();
-					}
+					await OneAtATimeAsync(sending, () => socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, null, context.RequestAborted));
 					break;
 				}
 
@@ -104,13 +96,14 @@ public class TetraControlServer
 		}
 	}
 
-	private static async Task SendAsync(WebSocket socket, SemaphoreSlim sending, byte[] data)
+	/// <summary>Sends on a WebSocket once its previous send is done: a WebSocket takes one send at a time.</summary>
+	private static async Task OneAtATimeAsync(SemaphoreSlim sending, Func<Task> send)
 	{
 		await sending.WaitAsync();
 
 		try
 		{
-			await socket.SendAsync(data, WebSocketMessageType.Text, true, CancellationToken.None);
+			await send();
 		}
 		finally
 		{
