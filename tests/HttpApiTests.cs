@@ -72,11 +72,14 @@ public class HttpApiTests(WebApplicationFactory<Program> factory) : IClassFixtur
 	[InlineData("STATUS")]
 	[InlineData("LIP")]
 	[InlineData("CONTROL")]
-	public async Task GetWithoutQueryIsBadRequest(string route)
+	public async Task GetWithoutQueryIsBadRequestAndEmptyJsonPostIsOk(string route)
 	{
-		var response = await factory.CreateClient().GetAsync("/API/" + route);
+		var client = factory.CreateClient();
+		var response = await client.GetAsync("/API/" + route);
+		var emptyJson = await client.PostAsync("/API/" + route, new StringContent("", Encoding.UTF8, "application/json"));
 
 		Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+		Assert.Equal("OK", await emptyJson.Content.ReadAsStringAsync());
 	}
 
 	[Fact]

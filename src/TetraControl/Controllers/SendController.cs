@@ -41,7 +41,7 @@ public partial class SendController : ControllerBase
 
                 if (Request.ContentType?.Contains("application/json", StringComparison.OrdinalIgnoreCase) == true)
                 {
-                    extracted = JsonConvert.DeserializeObject<Dictionary<string, string>>(body);
+                    extracted = JsonConvert.DeserializeObject<Dictionary<string, string>>(body) ?? new Dictionary<string, string>();
                 }
                 else
                 {
@@ -97,7 +97,7 @@ public partial class SendController : ControllerBase
 
                 if (Request.ContentType?.Contains("application/json", StringComparison.OrdinalIgnoreCase) == true)
                 {
-                    extracted = JsonConvert.DeserializeObject<Dictionary<string, string>>(body);
+                    extracted = JsonConvert.DeserializeObject<Dictionary<string, string>>(body) ?? new Dictionary<string, string>();
                 }
                 else
                 {
@@ -138,7 +138,7 @@ public partial class SendController : ControllerBase
 
                 if (Request.ContentType?.Contains("application/json", StringComparison.OrdinalIgnoreCase) == true)
                 {
-                    extracted = JsonConvert.DeserializeObject<Dictionary<string, string>>(body);
+                    extracted = JsonConvert.DeserializeObject<Dictionary<string, string>>(body) ?? new Dictionary<string, string>();
                 }
                 else
                 {
@@ -189,7 +189,7 @@ public partial class SendController : ControllerBase
 
                 if (Request.ContentType?.Contains("application/json", StringComparison.OrdinalIgnoreCase) == true)
                 {
-                    extracted = JsonConvert.DeserializeObject<Dictionary<string, string>>(body);
+                    extracted = JsonConvert.DeserializeObject<Dictionary<string, string>>(body) ?? new Dictionary<string, string>();
                 }
                 else
                 {
