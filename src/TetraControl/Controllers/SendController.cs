@@ -59,14 +59,14 @@ public partial class SendController : ControllerBase
 
         var message = new SendMessageEventArgs
         {
-            RadioId = processed.ContainsKey("gerid") && int.TryParse(processed["gerid"], out var ai)
-                ? ai
+            RadioId = processed.ContainsKey("gerid") && int.TryParse(processed["gerid"], out var radioId)
+                ? radioId
                 : null,
             DestinationId = processed.ContainsKey("ziel") ? processed["ziel"] : null,
-            Flash = processed.ContainsKey("flash") && int.TryParse(processed["flash"], out var af) && af == 1,
-            Encrypted = !processed.ContainsKey("encr") || !int.TryParse(processed["encr"], out var ae) || ae == 1,
-            Priority = processed.ContainsKey("prio") && int.TryParse(processed["prio"], out var ap) ? ap : 0,
-            Confirmation = processed.ContainsKey("best") && int.TryParse(processed["best"], out var ao) && ao == 1,
+            Flash = processed.ContainsKey("flash") && int.TryParse(processed["flash"], out var flash) && flash == 1,
+            Encrypted = !processed.ContainsKey("encr") || !int.TryParse(processed["encr"], out var encrypted) || encrypted == 1,
+            Priority = processed.ContainsKey("prio") && int.TryParse(processed["prio"], out var priority) ? priority : 0,
+            Confirmation = processed.ContainsKey("best") && int.TryParse(processed["best"], out var confirmation) && confirmation == 1,
             Message = processed.ContainsKey("text") ? processed["text"] : null
         };
 
@@ -156,12 +156,12 @@ public partial class SendController : ControllerBase
 
         var message = new RequestLocationEventArgs
         {
-            RadioId = processed.ContainsKey("gerid") && int.TryParse(processed["gerid"], out var ai)
-                ? ai
+            RadioId = processed.ContainsKey("gerid") && int.TryParse(processed["gerid"], out var radioId)
+                ? radioId
                 : null,
             DestinationId = processed.ContainsKey("ziel") ? processed["ziel"] : null,
-            Encrypted = !processed.ContainsKey("encr") || !int.TryParse(processed["encr"], out var ae) ||
-                        ae == 1
+            Encrypted = !processed.ContainsKey("encr") || !int.TryParse(processed["encr"], out var encrypted) ||
+                        encrypted == 1
         };
 
 
@@ -212,8 +212,8 @@ public partial class SendController : ControllerBase
 
         var request = new ChangeGroupEventArgs
         {
-            RadioId = processed.ContainsKey("gerid") && int.TryParse(processed["gerid"], out var ai)
-                ? ai
+            RadioId = processed.ContainsKey("gerid") && int.TryParse(processed["gerid"], out var radioId)
+                ? radioId
                 : null,
             GSSI = processed.ContainsKey("param1") ? processed["param1"] : null
         };
