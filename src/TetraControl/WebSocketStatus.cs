@@ -36,11 +36,10 @@ public class WebSocketStatus
 	public string SourceName { get; set; }
 
 	/// <summary>
-	/// The property is spelled RadioID here, unlike RadioId elsewhere, but the JSON key is still
-	/// "radioID". It defaults to 1.
+	/// The radio defaults to 1.
 	/// </summary>
 	[JsonProperty("radioID")]
-	public int RadioID { get; set; } = 1;
+	public int RadioId { get; set; } = 1;
 
 	[JsonProperty("radioName")]
 	public string RadioName { get; set; }
